@@ -47,6 +47,34 @@ namespace SSOnChecker
 }
 
 /// <summary>
+/// urlmon's security manager. Only the slots up to MapUrlToZone are declared; their order follows
+/// the native vtable.
+/// </summary>
+[ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown),
+Guid("79eac9ee-baf9-11ce-8c82-00aa004ba90b")]
+public interface IInternetSecurityManager
+{
+    [PreserveSig]
+    int SetSecuritySite(
+    [In]
+    IntPtr pSite);
+
+    [PreserveSig]
+    int GetSecuritySite(
+    [Out]
+    out IntPtr pSite);
+
+    [PreserveSig]
+    int MapUrlToZone(
+    [In, MarshalAs(UnmanagedType.LPWStr)]
+    string pwszUrl,
+    [Out]
+    out int pdwZone,
+    [In]
+    int dwFlags);
+}
+
+/// <summary>
 /// Calls bind by vtable slot, not by name, so these methods must keep the native declaration order.
 /// Adding or reordering members breaks every call after that point.
 /// </summary>

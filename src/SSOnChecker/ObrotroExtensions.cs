@@ -124,7 +124,7 @@ namespace Shared
         /// <returns></returns>
         public static int CustomIndexOf(this string str, char value, System.StringComparison comparisonType = StringComparison.Ordinal)
         {
-            return str.IndexOf(value, comparisonType);
+            return str.IndexOf(value.ToString(), comparisonType);
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace Shared
         /// <returns></returns>
         public static bool CustomContains(this string str, string value, System.StringComparison comparisonType = StringComparison.Ordinal)
         {
-            return str.Contains(value, comparisonType);
+            return str.IndexOf(value, comparisonType) >= 0;
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Shared
         /// <returns></returns>
         public static bool CustomContains(this string str, char value, System.StringComparison comparisonType = StringComparison.Ordinal)
         {
-            return str.Contains(value, comparisonType);
+            return str.IndexOf(value.ToString(), comparisonType) >= 0;
         }
     }
 }
