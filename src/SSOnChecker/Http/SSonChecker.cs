@@ -81,6 +81,9 @@ namespace SSOnChecker.Http
             webRequest.UserAgent = string.Format("ObrotroReceiver Windows/{0} SSOnChecker",
                 System.Environment.OSVersion.Version.ToString());
             webRequest.ContentType = ContentType;
+            // The request token POST is answered with 300 and the choices, which Mono, unlike .NET,
+            // fails as an ambiguous redirect unless redirects are left to the caller.
+            webRequest.AllowAutoRedirect = Method != "POST";
 
             if (!string.IsNullOrEmpty(Body))
             {
