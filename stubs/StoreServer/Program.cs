@@ -1,5 +1,6 @@
-// Stand-in for a store server, PNA or StoreFront, on 127.0.0.1, so that the store authentication
-// check makes a real HTTP exchange. Usage: StoreServer.exe PORT METHOD[,METHOD...]
+// Stand-in for a store server, PNA or StoreFront, on the loopback, answering requests addressed to
+// localhost as well as to 127.0.0.1, so that the store authentication check makes a real HTTP
+// exchange. Usage: StoreServer.exe PORT METHOD[,METHOD...]
 //   GET .../config.xml         PNA configuration with one LogonMethod per method
 //   GET any other path         200 with the resources document when the methods include
 //                              anonymous, else 401 with an ObrotroAuth challenge
@@ -20,8 +21,9 @@ namespace StoreServer
             string[] methods = args[1].Split(',');
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Prefixes.Add($"http://localhost:{port}/");
             listener.Start();
-            Console.WriteLine($"Store server listening on http://127.0.0.1:{port}/ offering {string.Join(", ", methods)}");
+            Console.WriteLine($"Store server listening on http://localhost:{port}/ and http://127.0.0.1:{port}/ offering {string.Join(", ", methods)}");
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();

@@ -58,7 +58,7 @@ namespace Security.Tests
                 try
                 {
                     process.StandardOutput.ReadLine();
-                    return RunStoreCheck(AuthMethods, type, $"http://127.0.0.1:{port}/{path}");
+                    return RunStoreCheck(AuthMethods, type, $"http://localhost:{port}/{path}");
                 }
                 finally
                 {
