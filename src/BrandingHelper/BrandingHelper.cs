@@ -54,8 +54,8 @@ namespace BrandingHelper
         public const string BrandingLibrary = "ObrotroBrandingHelper.dll";
         public const string BrowserBrandingLibrary = "BrowserBrandingHelper.dll";
 
-        [DllImport("kernel32", SetLastError = true)]
-        public static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string lpFileName);
+        [DllImport("kernel32", CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.LPWStr)] string lpFileName);
 
         [DllImport("kernel32", CharSet = CharSet.Ansi, ExactSpelling = true, SetLastError = true)]
         public static extern IntPtr GetProcAddress(IntPtr hModule, string procName);
@@ -98,6 +98,10 @@ namespace BrandingHelper
         /// survives a failed Init.
         /// </summary>
         static private string _strBrandName = string.Empty;
+        /// <summary>
+        /// The default name chosen by the last Init: the browser's or the workspace's.
+        /// </summary>
+        static private string _strDefaultBrandName = STR_DEFAULT_BRAND_NAME;
         /// <summary>
         /// Cached after the first non-empty result, so the library is asked for the help URL at
         /// most once.
@@ -178,12 +182,12 @@ namespace BrandingHelper
             string brandingHelper = isIndependentBrowser ? BrowserBrandingLibrary : BrandingLibrary;
             // Set before any load attempt, so a failed load still leaves the matching default name
             // in place for BrandName.
-            _strBrandName = isIndependentBrowser ? DEFAULT_BROWSER_NAME : STR_DEFAULT_BRAND_NAME;
+            _strBrandName = _strDefaultBrandName = isIndependentBrowser ? DEFAULT_BROWSER_NAME : STR_DEFAULT_BRAND_NAME;
             try
             {
                 string installFolder = isIndependentBrowser ? CebUtilities : Receiver;
                 // An empty path means searching in order: install folder from the registry (or the
-                // current directory if none is recorded), the process folder, the process folder
+                // process folder if none is recorded), the process folder, the process folder
                 // plus the subfolder, and the parent folder plus the subfolder. The first
                 // successful LoadLibrary wins.
                 if (path == "")
@@ -193,7 +197,7 @@ namespace BrandingHelper
                     // ---------> CW/ICA Path + Receiver/ Utilities + BrandingLibrary
                     string installerPath = GetInstallPath(isIndependentBrowser);
                     string brandingFilePath = string.IsNullOrEmpty(installerPath) ? 
-                        Path.Combine(Directory.GetCurrentDirectory(), brandingHelper) :
+                        Path.Combine(_process_dir, brandingHelper) :
                         Path.Combine(installerPath, installFolder, brandingHelper);
 
                     // Load the Branding Library
@@ -304,7 +308,7 @@ namespace BrandingHelper
         /// <returns> brand name, Obrotro Workspace</returns>
         public string GetBrandName(int BrandingModule = 0)
         {
-            // Default brand name is Obrotro Workspace
+            // Default brand name is Obrotro Workspace, or the browser default for the standalone browser
             try
             {
                 if (_PtrGetBrandNameHandler != null)
@@ -315,14 +319,14 @@ namespace BrandingHelper
                     _PtrGetBrandNameHandler(Brand_Name, Brand_Name.Capacity, BrandingModule);
                     _strBrandName = Brand_Name.ToString();
                 }
-                // An empty result from the library falls back to the default name rather than
-                // leaving the title blank.
+                // An empty result from the library falls back to the default name chosen by Init
+                // rather than leaving the title blank.
                 if (string.IsNullOrEmpty(_strBrandName))
-                    _strBrandName = STR_DEFAULT_BRAND_NAME;
+                    _strBrandName = _strDefaultBrandName;
             }
             catch
             {
-                _strBrandName = STR_DEFAULT_BRAND_NAME;
+                _strBrandName = _strDefaultBrandName;
             }
 
             return _strBrandName;

@@ -16,13 +16,14 @@ namespace Security.Tests
     public class BrandingTests : PluginTest
     {
         private const string InstallKey = Machine + @"Software\Obrotro\Install\ICA Client";
+        private readonly string nativeFolder;
 
         public BrandingTests()
         {
             Environment.SetEnvironmentVariable("BRANDING_NAME", "Test Brand");
             Environment.SetEnvironmentVariable("BRANDING_HELP_URL", "http://help.test/");
             Environment.SetEnvironmentVariable("BRANDING_TYPE", "1");
-            string nativeFolder = Environment.GetEnvironmentVariable("LD_LIBRARY_PATH").Split(':')
+            nativeFolder = Environment.GetEnvironmentVariable("LD_LIBRARY_PATH").Split(':')
                 .First(folder => File.Exists(Path.Combine(folder, "Receiver", Branding.BrandingLibrary)));
             Set(InstallKey, "InstallFolder", nativeFolder);
         }
@@ -41,21 +42,26 @@ namespace Security.Tests
         {
             // A fresh domain has a branding helper that has loaded nothing yet.
             AppDomain domain = AppDomain.CreateDomain("branding", null, AppDomain.CurrentDomain.SetupInformation);
+            string workingFolder = Directory.GetCurrentDirectory();
             try
             {
+                // No install folder is recorded, and the working folder, which is not searched,
+                // holds the library.
+                Directory.SetCurrentDirectory(Path.Combine(nativeFolder, "Receiver"));
                 domain.DoCallBack(ReadBrandingWithoutLibrary);
                 Assert.Equal(new object[] { Branding.STR_DEFAULT_BRAND_NAME, "", Branding.BrandingType_None },
                     (object[])domain.GetData("branding"));
             }
             finally
             {
+                Directory.SetCurrentDirectory(workingFolder);
                 AppDomain.Unload(domain);
             }
         }
 
         private static void ReadBrandingWithoutLibrary()
         {
-            Set(InstallKey, "InstallFolder", Path.GetTempPath());
+            Set(InstallKey, "InstallFolder", "");
             AppDomain.CurrentDomain.SetData("branding", new object[] { Branding.BrandName, Branding.HelpURL, Branding.RebrandingType });
         }
 
