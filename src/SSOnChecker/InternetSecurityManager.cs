@@ -28,17 +28,18 @@ namespace SSOnChecker
         /// Determines URL's zone.
         /// </summary>
         /// <param name="url">url to compare</param>
-        /// <returns>answers zone</returns>
+        /// <returns>answers zone, or -1 (URLZONE_INVALID) when it cannot be mapped</returns>
         public int getZoneFromUrl(string url)
         {
             int zone = 0;
 
             try
             {
-                this.ism.MapUrlToZone(url, out zone, 0);
+                Marshal.ThrowExceptionForHR(this.ism.MapUrlToZone(url, out zone, 0));
             }
             catch (Exception)
             {
+                zone = -1;
             }
 
             return zone;

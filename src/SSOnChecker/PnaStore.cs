@@ -13,8 +13,8 @@ namespace SSOnChecker
         private string name;
         private Uri url;
         /// <summary>
-        /// Set before the request is sent, so a failed request or parse is not retried. Later calls
-        /// see whatever list existed at that point.
+        /// Set once the methods are read, so a failed request or parse is tried again by the next
+        /// call instead of leaving it an empty list.
         /// </summary>
         private bool hasDiscoveryRun = false;
 
@@ -111,8 +111,6 @@ namespace SSOnChecker
                 return;
             }
 
-            this.hasDiscoveryRun = true;
-
             IHttpRequest request = Dependencies.Http.BuildRequest();
             request.Url = this.url;
 
@@ -134,6 +132,8 @@ namespace SSOnChecker
                 // dropped.
                 throw new CheckerException("Could not parse config.xml");
             }
+
+            this.hasDiscoveryRun = true;
         }
     }
 }

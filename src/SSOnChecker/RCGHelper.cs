@@ -58,8 +58,7 @@ namespace SSOnChecker
         public const int SEC_E_OK = 0;
 
         /// <summary>
-        /// Compared by ordinal string order, so it works only while both strings have the same
-        /// digit count.
+        /// Compared as a number with the part of the installed version before its first dot.
         /// </summary>
         public const string VDA_MIN_VER = "2308";
 
@@ -290,9 +289,10 @@ namespace SSOnChecker
         {
             try
             {
-                // Ordinal comparison of the registry text against VDA_MIN_VER. An empty value
-                // sorts below it and gives false.
-                if (string.Compare(GetValueFromRegistry64(RegistryHive.LocalMachine, VdaVersionRegistryKey, VdaValueName), VDA_MIN_VER, StringComparison.Ordinal) >= 0)
+                // Numeric comparison of the registry text before its first dot against
+                // VDA_MIN_VER. An empty or non-numeric value gives false.
+                if (int.TryParse(GetValueFromRegistry64(RegistryHive.LocalMachine, VdaVersionRegistryKey, VdaValueName).Split('.')[0], out int version)
+                    && version >= int.Parse(VDA_MIN_VER))
                     return true;
             }
             catch { } // supress exceptions on error

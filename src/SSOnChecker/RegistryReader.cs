@@ -67,12 +67,13 @@ namespace SSOnChecker
         }
 
         /// <summary>
-        /// The key is a full path starting with the hive name, as Registry.GetValue expects. The
-        /// cast throws if the stored type does not match T.
+        /// The key is a full path starting with the hive name, as Registry.GetValue expects. A
+        /// missing key or value gives the default. The cast throws if the stored type does not
+        /// match T.
         /// </summary>
         public T? GetValueOrDefault<T> (string key, string valueName, T? defaultValue)
         {
-            return (T?)Registry.GetValue (key, valueName, defaultValue);
+            return (T?)(Registry.GetValue (key, valueName, defaultValue) ?? defaultValue);
         }
 
         public string GetValueOrEmptyString(string key, string valueName)

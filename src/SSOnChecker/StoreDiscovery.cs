@@ -97,8 +97,8 @@ namespace SSOnChecker
         Uri url;
 
         /// <summary>
-        /// Discovery runs at most once per instance, even when it throws, because the flag is set
-        /// before any request.
+        /// Set once discovery succeeds, so it runs at most once per instance; a discovery that
+        /// throws is tried again by the next call.
         /// </summary>
         private bool hasDiscoveryRun = false;
         private List<string> discoveredMethods = new List<string>();
@@ -144,8 +144,6 @@ namespace SSOnChecker
             {
                 return;
             }
-            hasDiscoveryRun = true;
-
             var request = Dependencies.Http.BuildRequest();
             request.Method = "GET";
             request.Url = url;
@@ -163,6 +161,7 @@ namespace SSOnChecker
                         if (response.Body.Contains("resources xmlns=\"http://obrotro.com/delivery-services/2-0/resources\""))
                         {
                             discoveredMethods = new List<string>() { "anonymous" };
+                            hasDiscoveryRun = true;
                             return;
                         }
                         throw new CheckerException("Unexpected http code: " + response.HttpCode.ToString());
@@ -171,6 +170,7 @@ namespace SSOnChecker
                     case System.Net.HttpStatusCode.Ambiguous: // 300 
                         // we have choices, check them
                         discoveredMethods = ParseAuthMethodsFromChoicesResponse(response);
+                        hasDiscoveryRun = true;
                         return;
 
                     case System.Net.HttpStatusCode.Unauthorized: // 401

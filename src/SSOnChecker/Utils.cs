@@ -42,12 +42,12 @@ namespace SSOnChecker
         {
             using (var reader = new StringReader(xmlDoc))
             {
-                XmlReader xmlReader = new XmlTextReader(reader) { XmlResolver = null };
+                XmlReader xmlReader = new XmlTextReader(reader) { XmlResolver = null, DtdProcessing = DtdProcessing.Ignore };
 
                 XmlReaderSettings xmlReaderSettings = new XmlReaderSettings
                 {
                     ValidationType = ValidationType.None,
-                    ProhibitDtd = false
+                    DtdProcessing = DtdProcessing.Ignore
                 };
 
                 XmlReader xlmreaderOfTypeV = XmlReader.Create(xmlReader, xmlReaderSettings);

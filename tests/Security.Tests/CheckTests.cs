@@ -191,6 +191,7 @@ namespace Security.Tests
         [Theory]
         [InlineData("2212", ResultCode.Failed)]
         [InlineData("2308", ResultCode.Passed)]
+        [InlineData("7.15.2000", ResultCode.Failed)]
         public void VdaVersion_Needs2308OrLater(string version, ResultCode expected)
         {
             Assert.Equal(ResultCode.NotRun, Run(VdaVersion).Code);

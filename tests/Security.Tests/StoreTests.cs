@@ -110,6 +110,16 @@ namespace Security.Tests
             TestResult down = RunStoreCheck(AuthMethods, "ds", $"http://127.0.0.1:{FreePort()}/Store/resources");
             Assert.Equal(ResultCode.Failed, down.Code);
             Assert.Contains("could not be reached", down.Message);
+            var request = new SSOnChecker.Http.HttpRequest { Url = new Uri($"http://127.0.0.1:{FreePort()}/") };
+            Assert.Throws<WebException>(() => request.GetResponse());
+        }
+
+        [Fact]
+        public void ConfigXml_IsReadWithoutItsDtd()
+        {
+            const string Methods = "<PNAgent_Configuration><Logon><LogonMethod>{0}</LogonMethod></Logon></PNAgent_Configuration>";
+            Assert.Equal(new[] { "sson" }, Utils.GetNodesFromXml("<!DOCTYPE PNAgent_Configuration SYSTEM \"PNAgent.dtd\">" + string.Format(Methods, "sson"), "//LogonMethod"));
+            Assert.Throws<System.Xml.XmlException>(() => Utils.GetNodesFromXml("<!DOCTYPE PNAgent_Configuration [<!ENTITY m \"sson\">]>" + string.Format(Methods, "&m;"), "//LogonMethod"));
         }
     }
 }

@@ -106,10 +106,11 @@ namespace SSOnChecker.Http
             {
                 response = (HttpWebResponse)webRequest.GetResponse();
             }
-            catch (WebException webException)
+            catch (WebException webException) when (webException.Response != null)
             {
                 // Error statuses such as a 401 carrying a challenge come back as an HttpResponse
-                // instead of an exception, so callers must inspect HttpCode.
+                // instead of an exception, so callers must inspect HttpCode. A failure with no
+                // reply (name resolution, refused connection, timeout) is thrown as it is.
                 response = (HttpWebResponse)webException.Response;
             }
 
