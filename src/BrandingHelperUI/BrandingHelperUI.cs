@@ -195,14 +195,14 @@ namespace BrandingHelperUI
                             DialogObj.Text = BrandingHelper.BrandingHelper.BrandName;
 
                         // fetch the big and small icons from the Branding Helper
-                        Icon iconSmall = objBrandingHelper.GetImage(CWA_CoreBrandingIcon, 128, 128);
-                        Icon iconBig = objBrandingHelper.GetImage(CWA_CoreBrandingIcon, 16, 16);
+                        Icon iconBig = objBrandingHelper.GetImage(CWA_CoreBrandingIcon, 128, 128);
+                        Icon iconSmall = objBrandingHelper.GetImage(CWA_CoreBrandingIcon, 16, 16);
 
                         // Update the window/form big and small icons with branding icons
                         if (iconSmall != null && iconBig != null)
                         {
-                            SendMessage(DialogObj.Handle, WM_SETICON, ICON_BIG, iconSmall.Handle);
-                            SendMessage(DialogObj.Handle, WM_SETICON, ICON_SMALL, iconBig.Handle);
+                            SendMessage(DialogObj.Handle, WM_SETICON, ICON_BIG, iconBig.Handle);
+                            SendMessage(DialogObj.Handle, WM_SETICON, ICON_SMALL, iconSmall.Handle);
                         }
 
                         // update the pin property for the app
