@@ -50,18 +50,18 @@ namespace SSOnChecker
                     DtdProcessing = DtdProcessing.Ignore
                 };
 
-                XmlReader xlmreaderOfTypeV = XmlReader.Create(xmlReader, xmlReaderSettings);
+                XmlReader documentReader = XmlReader.Create(xmlReader, xmlReaderSettings);
 
-                XmlNamespaceManager xmlNsmgrOfTypeV = new XmlNamespaceManager(xlmreaderOfTypeV.NameTable);
-                xmlNsmgrOfTypeV.AddNamespace("ns", "http://obrotro.com/delivery-services/1-0/auth/requesttokenchoices");
+                XmlNamespaceManager namespaceManager = new XmlNamespaceManager(documentReader.NameTable);
+                namespaceManager.AddNamespace("ns", "http://obrotro.com/delivery-services/1-0/auth/requesttokenchoices");
 
-                XmlDocument xmlDocOfTypeV = new XmlDocument() { XmlResolver = null };
-                xmlDocOfTypeV.Load(xlmreaderOfTypeV);
+                XmlDocument xmlDocument = new XmlDocument() { XmlResolver = null };
+                xmlDocument.Load(documentReader);
 
                 List<string> nodes = new List<string>();
-                foreach (XmlNode xmlNodeOfTypeV in xmlDocOfTypeV.SelectNodes(xpath, xmlNsmgrOfTypeV))
+                foreach (XmlNode xmlNode in xmlDocument.SelectNodes(xpath, namespaceManager))
                 {
-                    nodes.Add(xmlNodeOfTypeV.InnerText.ToLowerInvariant());
+                    nodes.Add(xmlNode.InnerText.ToLowerInvariant());
                 }
 
                 return nodes;
