@@ -167,18 +167,18 @@ namespace BrandingHelper
                 return true;
 
             bool bResult = false;
-            Process proccess = Process.GetCurrentProcess();
-            string process_name = proccess.ProcessName;
+            Process process = Process.GetCurrentProcess();
+            string process_name = process.ProcessName;
 
             //Update this string array as we get new processes that require branding for Standalone Browser
-            string[] array = new[] {"ObrotroEnterpriseBrowserApp","CebBootstrapperHelper","CebPrerequisiteInstaller","CEBInstaller","CEBUpdaterService","CEBUpdater","CEBDiagnosticTool"};
+            string[] browserProcessNames = new[] {"ObrotroEnterpriseBrowserApp","CebBootstrapperHelper","CebPrerequisiteInstaller","CEBInstaller","CEBUpdaterService","CEBUpdater","CEBDiagnosticTool"};
 
             // MainModule can throw for restricted processes. That happens outside the try below,
             // so such an exception reaches the caller.
-            string _process_dir = Path.GetDirectoryName(proccess.MainModule.FileName);
+            string _process_dir = Path.GetDirectoryName(process.MainModule.FileName);
 
             // Determine if it is a process of Standalone Browser
-            isIndependentBrowser = array.Contains(process_name, StringComparer.OrdinalIgnoreCase) || isIndependentBrowser;
+            isIndependentBrowser = browserProcessNames.Contains(process_name, StringComparer.OrdinalIgnoreCase) || isIndependentBrowser;
             string brandingHelper = isIndependentBrowser ? BrowserBrandingLibrary : BrandingLibrary;
             // Set before any load attempt, so a failed load still leaves the matching default name
             // in place for BrandName.
@@ -206,8 +206,7 @@ namespace BrandingHelper
                     // If the library is not loaded try loading it from native bin folders
                     if (_hObrotroBrandHelper == IntPtr.Zero)
                     { 
-                        string path_to_try = Path.Combine(_process_dir, brandingHelper);
-                        _hObrotroBrandHelper = LoadLibrary(path_to_try);
+                        _hObrotroBrandHelper = LoadLibrary(Path.Combine(_process_dir, brandingHelper));
                     }
 
                     // If the library is not loaded try loading it from native path Receiver or Utilities as per the locatoin of process
@@ -391,12 +390,12 @@ namespace BrandingHelper
         {
             get
             {
-                BrandingHelper objNativeHelperHelper = GetBrandingHelper();
+                BrandingHelper objBrandingHelper = GetBrandingHelper();
                 // Init is cheap after the first success, so each property access re-checks it. On
                 // failure, the default name chosen during the attempt is returned.
-                if (objNativeHelperHelper.Init())
+                if (objBrandingHelper.Init())
                 {
-                    return objNativeHelperHelper.GetBrandName(CWA_CoreComponent);
+                    return objBrandingHelper.GetBrandName(CWA_CoreComponent);
                 }
                 return _strBrandName;
             }
@@ -410,10 +409,10 @@ namespace BrandingHelper
         {
             get
             {
-                BrandingHelper objNativeHelperHelper = GetBrandingHelper();
-                if (objNativeHelperHelper.Init())
+                BrandingHelper objBrandingHelper = GetBrandingHelper();
+                if (objBrandingHelper.Init())
                 {
-                    return objNativeHelperHelper.GetHelpURL();
+                    return objBrandingHelper.GetHelpURL();
                 }
                 return "";
             }
@@ -427,10 +426,10 @@ namespace BrandingHelper
         {
             get
             {
-                BrandingHelper objNativeHelperHelper = GetBrandingHelper();
-                if (objNativeHelperHelper.Init())
+                BrandingHelper objBrandingHelper = GetBrandingHelper();
+                if (objBrandingHelper.Init())
                 {
-                    return objNativeHelperHelper.GetRebrandingType();
+                    return objBrandingHelper.GetRebrandingType();
                 }
                 return BrandingType_None;
             }
