@@ -105,9 +105,7 @@ namespace SSOnChecker
             var stores = StoreDiscovery.GetStoresWithUniqueNames();
             List<SSOnTestSuite> storeTestSuites = new List<SSOnTestSuite>();
 
-            foreach (IStore parentStore in stores) {
-                // Copies the loop variable into a local so that each closure keeps its own store.
-                IStore store = parentStore;
+            foreach (IStore store in stores) {
                 string storeDetails = $"{store.Name} ({store.Url})"; 
                 storeTestSuites.Add(new SSOnTestSuite(String.Format(Strings.Suite_StoreConfig_0, store.Name),
                     new (
@@ -366,7 +364,7 @@ namespace SSOnChecker
         {
             int status = RcgHelper.CheckRcgCredHandleFlow();
             // Any non-zero status counts as failure and is shown in the message.
-            if (status != 0) // success
+            if (status != RcgHelper.SEC_E_OK)
             {
                 return SSOnTestResult.Failed(String.Format(Strings.Detail_RcgPreCheckFailed, status));
             }
