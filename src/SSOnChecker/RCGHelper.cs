@@ -291,7 +291,7 @@ namespace SSOnChecker
             {
                 // Numeric comparison of the registry text before its first dot against
                 // VDA_MIN_VER. An empty or non-numeric value gives false.
-                if (int.TryParse(GetValueFromRegistry64(RegistryHive.LocalMachine, VdaVersionRegistryKey, VdaValueName).Split('.')[0], out int version)
+                if (int.TryParse(GetValueFromRegistry64(RegistryHive.LocalMachine, VdaVersionRegistryKey, VdaVersionValueName).Split('.')[0], out int version)
                     && version >= int.Parse(VDA_MIN_VER))
                     return true;
             }
