@@ -38,12 +38,6 @@ namespace SSOnChecker
         CredsspSubmitBufferBothOld = 51,
         CredsspCredEx = 100
     }
-
-    /// <summary>
-    /// Inside the SSOnChecker namespace this declaration takes precedence over System.Func&lt;T&gt;
-    /// from the using directive.
-    /// </summary>
-    public delegate T Func<T>();
 }
 
 /// <summary>
