@@ -25,6 +25,13 @@ namespace Security.Tests
 
         private static readonly string[] MachineKeys = { @"Software\Obrotro", @"Software\Policies", @"SYSTEM\CurrentControlSet\Control\NetworkProvider" };
 
+        static PluginTest()
+        {
+            // Mono's registry writes a changed key back from a timer 3 seconds later. A timer that
+            // comes due while the runner unloads the domain can hang Mono, so the unload waits.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => System.Threading.Thread.Sleep(3500);
+        }
+
         protected PluginTest()
         {
             ClearRegistry();
